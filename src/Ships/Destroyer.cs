@@ -1,3 +1,6 @@
+/*
+ * Ship subclass that passes length 3 to the Ship base constructor.
+ */
 using System.Windows;
 using System.Windows.Controls;
 
