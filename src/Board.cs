@@ -155,14 +155,14 @@ namespace Evvodex.BattleshipSL
         }
 
         /// <summary>
-        /// A horizontal ship is refused when column plus length exceeds 8, and a vertical one when
-        /// row plus length does, so a length-4 ship may start at column 4 at most. After that,
+        /// A horizontal ship is refused when column plus length exceeds 10, and a vertical one when
+        /// row plus length does, so a length-4 ship may start at column 6 at most. After that,
         /// every cell of its territory rectangle at that position must still be available.
         /// </summary>
         public bool CanPlaceShip(int column, int row, Ship ship)
         {
-            if (ship.Orientation == Orientation.Horizontal && column + ship.Length > 8) return false;
-            if (ship.Orientation == Orientation.Vertical && row + ship.Length > 8) return false;
+            if (ship.Orientation == Orientation.Horizontal && column + ship.Length > 10) return false;
+            if (ship.Orientation == Orientation.Vertical && row + ship.Length > 10) return false;
 
             Rect bounds = ship.GetTerritoryBounds(column, row);
 

@@ -179,13 +179,13 @@ namespace Evvodex.BattleshipSL
                 // make a random shot (and avoid repeated shot)
                 column2Shoot = _randomizer.Next(10);
                 row2Shoot = _randomizer.Next(10);
-                hBeginColumn = hEndColumn = column2Shoot;
-                hBeginRow = hEndRow = row2Shoot;
                 while (_logBoard[column2Shoot, row2Shoot] != CellStatus.Unknown)
                 {
                     column2Shoot = _randomizer.Next(10);
                     row2Shoot = _randomizer.Next(10);
                 }
+                hBeginColumn = hEndColumn = column2Shoot;
+                hBeginRow = hEndRow = row2Shoot;
 
                 result = _board.Shoot(column2Shoot, row2Shoot);
             }

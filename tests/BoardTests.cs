@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evvodex.BattleshipSL;
+using System.Windows.Controls;
 using Evvodex.BattleshipSL.Ships;
 using Xunit;
 using static BattleshipSL.Tests.Boards;
@@ -34,6 +35,19 @@ namespace BattleshipSL.Tests
             var fleet = Enumerable.Range(0, 12).Select(_ => (Ship)new Battleship()).ToList();
 
             Assert.Equal("Board generation failed.", Assert.Throws<Exception>(() => board.NewGame(fleet)).Message);
+        }
+
+        [Fact]
+        public void ShipsFitUpToTheLastColumnAndRow()
+        {
+            var board = Shown(BoardMode.Player, new List<Ship>());
+            var battleship = new Battleship();
+
+            Assert.True(board.CanPlaceShip(6, 9, battleship));
+            Assert.False(board.CanPlaceShip(7, 9, battleship));
+            battleship.Orientation = Orientation.Vertical;
+            Assert.True(board.CanPlaceShip(9, 6, battleship));
+            Assert.False(board.CanPlaceShip(9, 7, battleship));
         }
 
         [Fact]
