@@ -177,22 +177,13 @@ namespace System.Windows.Controls.Primitives
     {
         public event RoutedEventHandler Click;
 
-        internal virtual void OnClick()
+        internal void OnClick()
         {
             Click?.Invoke(this, new RoutedEventArgs());
         }
     }
 
-    public class ToggleButton : ButtonBase
-    {
-        public bool? IsChecked { get; set; } = false;
-
-        internal override void OnClick()
-        {
-            IsChecked = IsChecked != true;
-            base.OnClick();
-        }
-    }
+    public class ToggleButton : ButtonBase { }
 }
 
 namespace System.Windows.Shapes

@@ -45,19 +45,7 @@ namespace System.Windows
         }
     }
 
-    public class DependencyPropertyChangedEventArgs
-    {
-        internal DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue)
-        {
-            Property = property;
-            OldValue = oldValue;
-            NewValue = newValue;
-        }
-
-        public DependencyProperty Property { get; private set; }
-        public object OldValue { get; private set; }
-        public object NewValue { get; private set; }
-    }
+    public class DependencyPropertyChangedEventArgs { }
 
     public class DependencyObject
     {
@@ -74,7 +62,7 @@ namespace System.Windows
             object old = GetValue(dp);
             _values[dp] = value;
             if (!Equals(old, value) && dp.Metadata.PropertyChangedCallback != null)
-                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, old, value));
+                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs());
         }
     }
 

@@ -50,7 +50,6 @@ namespace System.Windows.Media
     public class TranslateTransform : Transform
     {
         public double X { get; set; }
-        public double Y { get; set; }
     }
 
     public static class VisualTreeHelper
