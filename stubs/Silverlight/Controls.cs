@@ -148,20 +148,9 @@ namespace System.Windows.Controls
         public List<RowDefinition> RowDefinitions { get; } = new List<RowDefinition>();
     }
 
-    [ContentProperty("Child")]
     public class Border : FrameworkElement
     {
-        private UIElement _child;
-
         public Brush Background { get; set; }
-
-        public UIElement Child
-        {
-            get { return _child; }
-            set { Adopt(value); _child = value; }
-        }
-
-        internal override IEnumerable<UIElement> VisualChildren { get { return _child == null ? Enumerable.Empty<UIElement>() : new[] { _child }; } }
     }
 
     [ContentProperty("Text")]
