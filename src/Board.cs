@@ -113,9 +113,9 @@ namespace Evvodex.BattleshipSL
             Point position = e.GetPosition(_grid);
 
             // Maps the click to a 0-based cell. On a 300-pixel-wide grid, x = 45 gives 45/300*10 =
-            // 1.5, ceiling 2, minus 1, so column 1.
-            int column = (int)Math.Ceiling(position.X / _grid.ActualWidth * 10) - 1;
-            int row = (int)Math.Ceiling(position.Y / _grid.ActualHeight * 10) - 1;
+            // 1.5, floor 1, so column 1.
+            int column = (int)Math.Floor(position.X / _grid.ActualWidth * 10);
+            int row = (int)Math.Floor(position.Y / _grid.ActualHeight * 10);
 
             Shoot(column, row);
         }

@@ -162,8 +162,11 @@ namespace Evvodex.BattleshipSL
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
+            this.CurrentPlayer = this.LocalPlayer;
+            OpponentPlayer.Reset();
             PlayerBoard.NewGame(GetNewFleet());
             OpponentBoard.NewGame(GetNewFleet());
+            NextMove();
         }
 
         private void RestartButton_Click(object sender, RoutedEventArgs e)

@@ -33,10 +33,13 @@ namespace Evvodex.BattleshipSL
 
         public override void Reset()
         {
+            if (_timer != null)
+                _timer.Stop();
             ResetLogBoard();
         }
 
         Board _board;
+        DispatcherTimer _timer;
 
         public override void Shoot(Board opponentBoard)
         {
@@ -46,6 +49,7 @@ namespace Evvodex.BattleshipSL
             timer.Interval = TimeSpan.FromMilliseconds(1500);
             timer.Tick += timer_Tick;
             timer.Start();
+            _timer = timer;
         }
 
         void timer_Tick(object sender, EventArgs e)

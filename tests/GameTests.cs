@@ -78,7 +78,8 @@ namespace BattleshipSL.Tests
             Assert.Equal("SUNKEN! Shoot again.", Message);
             Assert.Equal(2, OnBoard<Shot>(_opponent).Count);
 
-            ClickCell(water[0]);
+            // The first water cell is in column 0: its top left corner lies on the grid's left edge.
+            Plugin.Click((FrameworkElement)VisualTreeHelper.GetChild(_opponent, 0), new Point(0, water[0].Row * 20));
             Assert.Equal("MISSED! My turn...", Message);
             Assert.Equal("PART_Missed", MarkerAt(_opponent, water[0].Column, water[0].Row));
             Assert.False(_opponent.IsEnabled);
@@ -163,6 +164,14 @@ namespace BattleshipSL.Tests
             Plugin.RunUntilIdle();
             Assert.Equal(Visibility.Collapsed, selector.Visibility);
             Assert.Equal(new[] { 4, 3, 3, 2, 2, 2, 1, 1, 1, 1 }, Fleet(_opponent));
+
+            // A restart while the computer waits to fire drops that shot and gives the player the turn.
+            ClickCell(Water(_opponent)[0]);
+            ClickButton("RestartGameButton");
+            ClickButton("SovietFleet");
+            Plugin.RunUntilIdle();
+            Assert.Empty(OnBoard<Shot>(_player));
+            Assert.True(_opponent.IsEnabled);
         }
 
         [Fact]
