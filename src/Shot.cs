@@ -23,7 +23,7 @@ namespace Evvodex.BattleshipSL
         public override void OnApplyTemplate()
         {
             _missedVisual = this.GetTemplateChild("PART_Missed") as UIElement;
-            if (_missedVisual == null) throw new ArgumentNullException("PART_Missed", "Missing UIElement for missed state."); ;
+            if (_missedVisual == null) throw new ArgumentNullException("PART_Missed", "Missing UIElement for missed state.");
 
             _hitVisual = this.GetTemplateChild("PART_Hit") as UIElement;
             if (_hitVisual == null) throw new ArgumentNullException("PART_Hit", "Missing UIElement for hit state.");
